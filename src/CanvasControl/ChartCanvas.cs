@@ -127,9 +127,11 @@ namespace CanvasControl
            canvas1.AspectRatio = xratio/yratio;
            PolyCanvasItem polyline = new PolyCanvasItem(points_float, l);
            int shape_id = canvas1.AddShape(polyline);
+           GridCanvasItem grid = new GridCanvasItem(r.X, r.Y, 1, 1, x_size, y_size, r.Width, r.Height, l);
 
            // Keeps the caller's list. The polyline draws the copy.
            CurveInfo ci = new CurveInfo(xratio, yratio,shape_id,points);
+           ci.grid_id = canvas1.AddShape(grid);
            
            m_curves[data_name] = ci;
            return shape_id;
