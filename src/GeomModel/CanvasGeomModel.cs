@@ -450,9 +450,8 @@ namespace GeomModel
 					list_of_points.Add( new PointF( oldBB.Right + dx, oldBB.Bottom + dy ) );
 
 					RectangleF newBB = new RectangleF( oldBB.Left + dx, oldBB.Top + dy, oldBB.Width, oldBB.Height );
-					// The position i is passed as the object key here, while MoveItem passes the
-					// id; these agree only while no object has been deleted.
-					item.layer.Grid.moveObject( oldBB, newBB, i );
+					// The index is keyed by id, not by the position i.
+					item.layer.Grid.moveObject( oldBB, newBB, (int)m_canvas_objects.GetKey( i ) );
 
 					item.moveBy( dx, dy );
 					// Fires once per moved item and then once more for the union of all old and
