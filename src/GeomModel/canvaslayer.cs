@@ -45,8 +45,7 @@ namespace GeomModel
         }
 
         /// <summary>
-        /// Removes the label text but leaves the shape's mapping, so ShapeHasLabel stays true and
-        /// ShapeGetLabel then looks up a missing key.
+        /// Removes the shape's label; the text goes too once no other shape uses it.
         /// </summary>
         public bool ShapeDeleteLabel(int shape_id)
         {
@@ -54,7 +53,9 @@ namespace GeomModel
                 return false;
             int x = (int) m_id_to_string_map[shape_id];
 
-            m_string_list.RemoveAt(m_string_list.IndexOfKey(x));
+            m_id_to_string_map.Remove(shape_id);
+            if (!m_id_to_string_map.ContainsValue(x))
+                m_string_list.RemoveAt(m_string_list.IndexOfKey(x));
             return true;
         }
 
