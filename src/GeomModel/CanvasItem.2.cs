@@ -745,7 +745,7 @@ namespace GeomModel
 		public ArrayList Points
 		{
 			get { return m_points; }
-			set { m_points = value; }
+			set { m_points = value; simple_models.Clear(); }
 		}
 
 		public PolyCanvasItem(CanvasLayer l)
@@ -1094,8 +1094,8 @@ namespace GeomModel
 				p.Color = Color.Cyan;
 				p.Width = 3;
 			}
-			// pst holds indices into m_points, so the cache stays valid only while m_points is
-			// unchanged; createFromPolyline clears it, but moves and the Points setter do not.
+			// pst holds indices into m_points, so the cache stays valid only while the shape is
+			// unchanged; createFromPolyline and the Points setter clear it, moves keep it.
 			ArrayList ppt = new ArrayList(pst.Count);
 			for (int i = 0; i < pst.Count; i++)
 			{
