@@ -68,16 +68,15 @@ namespace GeomModel
         }
         public override bool isCloseToPoint(PointF pnt, float dist)
         {
-            // With fewer than two points the loop never runs, and the result compares sqrt(100000)
+            // With no points the loop never runs, and the result compares sqrt(100000)
             // ≈ 316.2 against dist.
             double minimumsqdist = 100000;
 
-            // Only edges between consecutive vertices are tested. The edge from the last vertex
-            // back to the first is not.
-            for (int i = 0; i < m_points.Count-1; i++)
+            // Every edge, the closing one from the last vertex back to the first included.
+            for (int i = 0; i < m_points.Count; i++)
             {
                 PointF p0 = (PointF)m_points[i];
-                PointF p1 = (PointF)m_points[i + 1];
+                PointF p1 = (PointF)m_points[(i + 1) % m_points.Count];
 
                 double dist_sq = Geom.segmentToPointSqrDist(p0, p1, pnt);
                 if (minimumsqdist > dist_sq)
