@@ -61,11 +61,10 @@ namespace GeomModel
 			Matrix imatrix = trans.Clone();
 			imatrix.Invert();
 			tmatrix.Multiply(imatrix, MatrixOrder.Append);
-			// Only four corners are passed, with no closing point, so the edge from the last
-			// corner back to the first is not clipped.
+			// The first corner closes the outline, so all four edges are clipped.
 			PointF [] arr1 = {r1.Location, new PointF(r1.Right, r1.Top),
 							  new PointF(r1.Right, r1.Bottom),
-							  new PointF(r1.Left, r1.Bottom)};
+							  new PointF(r1.Left, r1.Bottom), r1.Location};
 			tmatrix.TransformPoints(arr1);
 			ArrayList plist1 = new ArrayList(arr1);
 			ArrayList l = Geom.ClipPolylineOnRectangle(rect, plist1);
