@@ -221,16 +221,15 @@ namespace GeomModel
                     continue;
                 }
 
-                // else-if is enough for one box because its right edge is never left of its left
-                // edge.
+                // A box may reach past the bounds on both sides, so each side is tested.
                 if (m_grid_x > r.Left)
                     m_grid_x = r.Left;
-                else if (right < r.Right)
+                if (right < r.Right)
                     right = r.Right;
 
                 if (m_grid_y > r.Top)
                     m_grid_y = r.Top;
-                else if (bottom < r.Bottom)
+                if (bottom < r.Bottom)
                     bottom = r.Bottom;
             }
 
