@@ -203,8 +203,6 @@ namespace GeomModel
             {
                 if (s0s1_2 < ps0 && s0s1_2 + s1p2 <= ps0)
                     return s1p2;
-                if (s0s1_2 <= s1p2 + ps0)
-                    return Math.Min(s1p2, ps0);
             }
             else if (s1p2 < ps0)
             {
