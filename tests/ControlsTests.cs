@@ -25,7 +25,7 @@ public class ControlsTests
             new Type[] { args.GetType() }, null).Invoke(control, new object[] { args });
     }
 
-    static ArrayList Points(params float[] xy)
+    internal static ArrayList Points(params float[] xy)
     {
         ArrayList points = new ArrayList();
         for (int i = 0; i < xy.Length; i += 2)
