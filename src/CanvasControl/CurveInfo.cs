@@ -10,7 +10,7 @@ namespace CanvasControl
         public double x_ratio;
         public int shape_id; // id of the polyline in canvas
         /// <summary>
-        /// Not set by the constructor, so it is 0 unless assigned later.
+        /// Not set by the constructor; AddData sets it.
         /// </summary>
         public int grid_id; // id of the grid in canvas
         public ArrayList data;
