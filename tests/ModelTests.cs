@@ -54,9 +54,9 @@ public class ModelTests
         return model;
     }
 
-    static Bitmap Filled(Color color)
+    static Bitmap Filled(Color color, int size)
     {
-        Bitmap bitmap = new Bitmap(200, 200);
+        Bitmap bitmap = new Bitmap(size, size);
         using (Graphics graphics = Graphics.FromImage(bitmap))
             graphics.Clear(color);
         return bitmap;
@@ -67,15 +67,12 @@ public class ModelTests
     /// </summary>
     static CanvasItem[] EachKind(CanvasLayer layer, CanvasLayer filled)
     {
-        Bitmap green = new Bitmap(10, 10);
-        using (Graphics graphics = Graphics.FromImage(green))
-            graphics.Clear(Color.Green);
         return new CanvasItem[] {
             new RectCanvasItem(10, 10, 30, 20, layer),
             new EllipseCanvasItem(50, 10, 30, 20, layer),
             new TextCanvasItem(90, 30, "T", layer),
             new LineCanvasItem(130, 10, 190, 10, layer),
-            new BitmapCanvasItem(green, 10, 50, layer),
+            new BitmapCanvasItem(Filled(Color.Green, 10), 10, 50, layer),
             new PolyCanvasItem(Points(50, 60, 90, 60, 90, 80), layer),
             new PolygonCanvasItem(Points(110, 50, 150, 50, 150, 90), filled),
             new PointCanvasItem(30, 120, 10, layer)
@@ -324,18 +321,18 @@ public class ModelTests
         int changes = 0;
         model.ModelChangedEvent += delegate { changes++; };
 
-        model.LoadImage(Filled(Color.Blue));
+        model.LoadImage(Filled(Color.Blue, 200));
         Bitmap bitmap = Render(model);
         AssertPixel(Color.Blue, bitmap, 50, 50);
         AssertPixel(Color.Red, bitmap, 50, 100);
 
         MemoryStream stream = new MemoryStream();
-        Filled(Color.Green).Save(stream, ImageFormat.Png);
+        Filled(Color.Green, 200).Save(stream, ImageFormat.Png);
         model.LoadImage(stream);
         AssertPixel(Color.Green, Render(model), 50, 50);
 
         string file = Path.GetTempFileName();
-        Filled(Color.Yellow).Save(file, ImageFormat.Png);
+        Filled(Color.Yellow, 200).Save(file, ImageFormat.Png);
         model.LoadImage(file);
         AssertPixel(Color.Yellow, Render(model), 50, 50);
         Assert.Equal(3, changes);
