@@ -57,6 +57,21 @@ public class GeometryTests
     }
 
     [Fact]
+    public void PolylineClipSegmentGivesThePointsWhereItMeetsTheRectangle()
+    {
+        PolyCanvasItem line = new PolyCanvasItem(new CanvasLayer("l", Color.Red, 0, true));
+        // In through the left edge to an end inside, once each.
+        Assert.Equal(new object[] { new PointF(0, 4.5f), new PointF(5, 7) },
+            line.ClipSegmentOnRectangle(new PointF(-5, 2), new PointF(5, 7), Box).ToArray());
+        Assert.Equal(new object[] { new PointF(5, 0), new PointF(6, 4) },
+            line.ClipSegmentOnRectangle(new PointF(4, -4), new PointF(6, 4), Box).ToArray());
+        Assert.Equal(new object[] { new PointF(10, 5), new PointF(5, 5) },
+            line.ClipSegmentOnRectangle(new PointF(5, 5), new PointF(15, 5), Box).ToArray());
+        Assert.Equal(new object[] { new PointF(0, 8), new PointF(2, 10) },
+            line.ClipSegmentOnRectangle(new PointF(-2, 6), new PointF(6, 14), Box).ToArray());
+    }
+
+    [Fact]
     public void RotatedRectanglesIntersectWhenTheirOutlinesCross()
     {
         RotatedRectangle label = new RotatedRectangle(new RectangleF(0, 0, 30, 10), 100, 100, 0);

@@ -892,8 +892,8 @@ namespace GeomModel
 		{
 			ArrayList result = new ArrayList();
 
-			// a and b are the segment's X and Y extents; the intersection formulas below divide by
-			// them, so an exactly vertical or horizontal segment gives a zero divisor.
+			// a and b are the segment's X and Y extents; a crossing of a left or right edge divides
+			// by a, of a top or bottom edge by b, and neither is zero for a segment that crosses.
 			float a = p0.X - p1.X;
 			float b = p0.Y - p1.Y;
 
@@ -939,40 +939,41 @@ namespace GeomModel
 			// checking the others.
 			if (clipped_left)
 			{//into point is or at left
-				result.Add(new PointF(x, (p0.X - x) * b / a));
+				result.Add(new PointF(x, p0.Y - (p0.X - x) * b / a));
 				if (clipped_top)
 				{
-					result.Add(new PointF((p0.Y - y) * a / b, y));
+					result.Add(new PointF(p0.X - (p0.Y - y) * a / b, y));
 					return result;
 				}
 				if (clipped_bottom)
 				{
-					result.Add(new PointF((p0.Y - yr) * a / b, yr));
+					result.Add(new PointF(p0.X - (p0.Y - yr) * a / b, yr));
 					return result;
 				}
 				if (clipped_right)
 				{
-					result.Add(new PointF(xr, (p0.Y - xr) * a / b));
+					result.Add(new PointF(xr, p0.Y - (p0.X - xr) * b / a));
 					return result;
 				}
 				if (r.Contains(p0)) result.Add(p0);
 				else if (r.Contains(p1)) result.Add(p1);
 				else result.Clear();
+				return result;
 			} // clipped_left
 
 			else
 			{//in to point is not
 				if (clipped_top)
 				{
-					result.Add(new PointF((p0.Y - y) * a / b, y));
+					result.Add(new PointF(p0.X - (p0.Y - y) * a / b, y));
 					if (clipped_bottom)
 					{
-						result.Add(new PointF((p0.Y - yr) * a / b, yr));
+						result.Add(new PointF(p0.X - (p0.Y - yr) * a / b, yr));
 						return result;
 					}
 					if (clipped_right)
 					{
-						result.Add(new PointF(xr, (p0.Y - xr) * a / b));
+						result.Add(new PointF(xr, p0.Y - (p0.X - xr) * b / a));
 						return result;
 					}
 					if (r.Contains(p0)) result.Add(p0);
@@ -985,10 +986,10 @@ namespace GeomModel
 				{
 					if (clipped_right)
 					{
-						result.Add(new PointF(xr, (p0.Y - xr) * a / b));
+						result.Add(new PointF(xr, p0.Y - (p0.X - xr) * b / a));
 						if (clipped_bottom)
 						{
-							result.Add(new PointF((p0.Y - yr) * a / b, yr));
+							result.Add(new PointF(p0.X - (p0.Y - yr) * a / b, yr));
 							return result;
 						}
 						if (r.Contains(p0)) result.Add(p0);
