@@ -219,7 +219,8 @@ public class ModelTests
         CanvasLayer filled = new CanvasLayer("filled", Color.Red, 0, true);
         filled.Fill = true;
         filled.FillColor = Color.Yellow;
-        foreach (CanvasItem item in EachKind(layer, filled))
+        CanvasItem[] items = EachKind(layer, filled);
+        foreach (CanvasItem item in items)
             model.Add(item);
 
         Bitmap bitmap = Render(model);
@@ -233,6 +234,11 @@ public class ModelTests
         AssertPixel(Color.Red, bitmap, 130, 50);
         AssertPixel(Color.Red, bitmap, 25, 120);
         AssertPixel(Color.White, bitmap, 100, 150);
+
+        // A view that flips X keeps each shape on its own box.
+        bitmap = Render(model, new Matrix(-1, 0, 0, 1, 200, 0), new Rectangle(0, 0, 200, 200));
+        AssertPixel(Color.Red, bitmap, 160, 20);
+        AssertPixel(Color.Red, bitmap, 135, 10);
 
         CanvasGeomModel grids = WhiteModel();
         grids.Add(new GridCanvasItem(0, 0, 1, 1, 50, 50, 200, 200, new CanvasLayer("grid", Color.Red, 0, true)));

@@ -159,12 +159,12 @@ namespace GeomModel
 			System.Diagnostics.Trace.WriteLine("rect" + pts[0].ToString() + ":" + pts[1]);
 			if (is_selected)
 			{
-				graph.DrawRectangle(new Pen(Color.Cyan), (int)pts[0].X, (int)r.Y, (int)r.Width, (int)r.Height);
+				graph.DrawRectangle(new Pen(Color.Cyan), (int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
 				
 			}
 			else
 				graph.DrawRectangle(new Pen(layer.Color, layer.LineWidth), 
-					(int)pts[0].X, (int)r.Y, (int)r.Width, (int)r.Height);
+					(int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
 		}
 	}
 
@@ -297,11 +297,11 @@ namespace GeomModel
 			System.Diagnostics.Trace.WriteLine("rect" + pts[0].ToString() + ":" + pts[1]);
 			if (is_selected)
 			{
-				graph.DrawEllipse(new Pen(Color.Cyan), (int)pts[0].X, (int)r.Y, (int)r.Width, (int)r.Height);
+				graph.DrawEllipse(new Pen(Color.Cyan), (int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
 				
 			}
 			else
-				graph.DrawEllipse(new Pen(layer.Color, layer.LineWidth), (int)pts[0].X, (int)r.Y, (int)r.Width, (int)r.Height);
+				graph.DrawEllipse(new Pen(layer.Color, layer.LineWidth), (int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
 		}
 	}
 	public class TextCanvasItem : CanvasItem
