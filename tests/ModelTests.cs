@@ -240,6 +240,14 @@ public class ModelTests
         AssertPixel(Color.Red, bitmap, 160, 20);
         AssertPixel(Color.Red, bitmap, 135, 10);
 
+        // Nothing is drawn on a hidden layer.
+        layer.Visiable = filled.Visiable = false;
+        bitmap = Filled(Color.White, 200);
+        using (Graphics graphics = Graphics.FromImage(bitmap))
+            foreach (CanvasItem item in items)
+                item.draw(graphics, new Matrix());
+        Assert.Equal(200 * 200, Count(bitmap, new Rectangle(0, 0, 200, 200), Color.White));
+
         CanvasGeomModel grids = WhiteModel();
         grids.Add(new GridCanvasItem(0, 0, 1, 1, 50, 50, 200, 200, new CanvasLayer("grid", Color.Red, 0, true)));
         bitmap = Render(grids);

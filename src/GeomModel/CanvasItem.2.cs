@@ -1064,6 +1064,7 @@ namespace GeomModel
 		public override void draw(Graphics graph, Matrix trans)
 		{
 			if (m_points.Count == 0) return;
+			if (!layer.Visiable) return;
 			// Elements[0] and Elements[3] are the matrix's X and Y scale terms; the larger
 			// absolute value is used so the tolerance suits the more magnified axis. Under
 			// rotation these terms are not pure scales.
