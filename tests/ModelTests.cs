@@ -161,6 +161,7 @@ public class ModelTests
 
         model.DeleteSelected();
         Assert.Null(model.GetItem(2));
+        Assert.False(layer.getItems().Contains(small));
         Assert.Equal(1, model.Count);
         Assert.Empty(model.GetSelected());
     }

@@ -415,9 +415,9 @@ namespace GeomModel
 						RectangleF bb = item.boundingBox();
 						list_of_points.Add( new PointF( bb.Left, bb.Top ) );
 						list_of_points.Add( new PointF( bb.Right, bb.Bottom ) );
-						// Unlike DeleteItem, the item stays in its layer's own item list; only the
-						// model entry and the index are dropped.
+						// As in DeleteItem, the item leaves its layer's own item list too.
 						m_canvas_objects.RemoveAt( i );
+						item.layer.getItems().Remove( item );
 						item.layer.Grid.Clear();
 						started = true;
 						break;
