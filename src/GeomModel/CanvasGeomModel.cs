@@ -819,7 +819,9 @@ namespace GeomModel
 		/// </summary>
 		/// <param name="fname">имя файла растра</param>
 		public void LoadImage( string fname ) {
-			// Unlike the other overloads, the previous picture is not disposed here.
+			if ( picture != null ) {
+				picture.Dispose();
+			}
 			// Image.FromFile keeps the file locked while the image lives.
 			picture = Image.FromFile( fname );
 			if ( ModelChangedEvent != null ) {

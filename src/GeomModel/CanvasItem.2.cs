@@ -159,12 +159,13 @@ namespace GeomModel
 			System.Diagnostics.Trace.WriteLine("rect" + pts[0].ToString() + ":" + pts[1]);
 			if (is_selected)
 			{
-				graph.DrawRectangle(new Pen(Color.Cyan), (int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
+				using (Pen pen = new Pen(Color.Cyan))
+					graph.DrawRectangle(pen, (int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
 				
 			}
 			else
-				graph.DrawRectangle(new Pen(layer.Color, layer.LineWidth), 
-					(int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
+				using (Pen pen = new Pen(layer.Color, layer.LineWidth))
+					graph.DrawRectangle(pen, (int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
 		}
 	}
 
@@ -297,11 +298,13 @@ namespace GeomModel
 			System.Diagnostics.Trace.WriteLine("rect" + pts[0].ToString() + ":" + pts[1]);
 			if (is_selected)
 			{
-				graph.DrawEllipse(new Pen(Color.Cyan), (int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
+				using (Pen pen = new Pen(Color.Cyan))
+					graph.DrawEllipse(pen, (int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
 				
 			}
 			else
-				graph.DrawEllipse(new Pen(layer.Color, layer.LineWidth), (int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
+				using (Pen pen = new Pen(layer.Color, layer.LineWidth))
+					graph.DrawEllipse(pen, (int)r.X, (int)r.Y, (int)r.Width, (int)r.Height);
 		}
 	}
 	public class TextCanvasItem : CanvasItem
@@ -452,6 +455,9 @@ namespace GeomModel
 			width = text.Length * 10;
 			height = f.Height;
 			graph.DrawString(text, f, b, pts[0], string_format);
+			f.Dispose();
+			b.Dispose();
+			string_format.Dispose();
 		}
 	}
 	public class LineCanvasItem : CanvasItem
@@ -576,14 +582,16 @@ namespace GeomModel
 			trans.TransformPoints(pts);
 			if (is_selected)
 			{
-				graph.DrawLine(new Pen(Color.Cyan), (int)pts[0].X, (int)pts[0].Y, 
-					(int)pts[1].X, (int)pts[1].Y);
+				using (Pen pen = new Pen(Color.Cyan))
+					graph.DrawLine(pen, (int)pts[0].X, (int)pts[0].Y, 
+						(int)pts[1].X, (int)pts[1].Y);
 				
 			}
 			else
 			{				
-				graph.DrawLine(new Pen(layer.Color, layer.LineWidth), 
-					(int)pts[0].X, (int)pts[0].Y, (int)pts[1].X, (int)pts[1].Y);
+				using (Pen pen = new Pen(layer.Color, layer.LineWidth))
+					graph.DrawLine(pen, 
+						(int)pts[0].X, (int)pts[0].Y, (int)pts[1].X, (int)pts[1].Y);
 			}
 		}
 	}
@@ -721,7 +729,8 @@ namespace GeomModel
 
 			if (is_selected)
 			{
-				graph.DrawRectangle(new Pen(Color.Cyan), (int)pts[0].X, (int)pts[0].Y, iWidth, iHeight);
+				using (Pen pen = new Pen(Color.Cyan))
+					graph.DrawRectangle(pen, (int)pts[0].X, (int)pts[0].Y, iWidth, iHeight);
 			}
 		}
 	}	

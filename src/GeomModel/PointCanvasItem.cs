@@ -144,13 +144,14 @@ namespace GeomModel
 			PointF[] ps = { new PointF(x,y) };
 			trans.TransformPoints( ps );
 			if ( is_selected ) {
-				// A new Pen per call is never disposed.
-				graph.DrawEllipse( new System.Drawing.Pen(Color.Cyan),
+				using ( Pen pen = new System.Drawing.Pen(Color.Cyan) )
+					graph.DrawEllipse( pen,
 										(int)ps[0].X - size/2,
 										(int)ps[0].Y - size/2,
 										size, size );
 			} else {
-				graph.DrawEllipse( new System.Drawing.Pen(layer.Color, layer.LineWidth),
+				using ( Pen pen = new System.Drawing.Pen(layer.Color, layer.LineWidth) )
+					graph.DrawEllipse( pen,
 										(int)ps[0].X - size/2,
 										(int)ps[0].Y - size/2,
 										size, size );

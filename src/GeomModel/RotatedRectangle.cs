@@ -66,6 +66,8 @@ namespace GeomModel
 							  new PointF(r1.Right, r1.Bottom),
 							  new PointF(r1.Left, r1.Bottom), r1.Location};
 			tmatrix.TransformPoints(arr1);
+			tmatrix.Dispose();
+			imatrix.Dispose();
 			ArrayList plist1 = new ArrayList(arr1);
 			ArrayList l = Geom.ClipPolylineOnRectangle(rect, plist1);
 			return l;

@@ -42,6 +42,8 @@ namespace GeomModel
                     pen = yespen;
                 graphics.DrawRectangle(pen, arr[0].X, arr[0].Y, arr[1].X - arr[0].X, arr[1].Y - arr[0].Y);
             }
+            nopen.Dispose();
+            yespen.Dispose();
         }
 
         /// <summary>
