@@ -81,8 +81,32 @@ public class ControlsTests
         chart.AddData(Points(0, 5, 1, 6), "a", "s", "m", 1, 1);
         Assert.Same(layer, chart.GetLayer("a"));
         Assert.Single(chart.Canv.getGeomModel().getLayers());
-        Assert.Equal(4, layer.getItems().Count);
+        // The series is replaced: its first polyline and grid are gone.
+        Assert.Equal(2, layer.getItems().Count);
+        Assert.Equal(2, chart.Canv.getGeomModel().Count);
         Assert.Null(chart.GetLayer("none"));
+    }
+
+    [Fact]
+    public void AddDataTakesAnEmptyAFlatOrAOnePointSeries()
+    {
+        ChartCanvas chart = Chart();
+        chart.AddData(Points(0, 0, 1, 1), "a", "s", "m", 1, 1);
+        Assert.Equal(-1, chart.AddData(new ArrayList(), "a", "s", "m", 1, 1));
+        Assert.Equal(0, chart.Canv.getGeomModel().Count);
+        Assert.Equal(-1, chart.IndexOf("a", 0));
+
+        chart.Canv.AspectRatio = 1;
+        chart.AddData(Points(0, 5, 1, 5, 2, 5), "flat", "s", "m", 1, 1);
+        chart.AddData(Points(4, 7), "one", "s", "m", 1, 1);
+        Assert.Equal(1, chart.Canv.AspectRatio);
+        chart.Recenter("one", 0);
+        Canvas canvas = chart.Canv;
+        canvas.recenter(new PointF(0, 0));
+        Size size = canvas.ClientSize;
+        Bitmap bitmap = new Bitmap(size.Width, size.Height);
+        canvas.DrawToBitmap(bitmap, new Rectangle(Point.Empty, size));
+        Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(size.Width / 2 + 1, size.Height / 2 - 5).ToArgb());
     }
 
     [Fact]

@@ -73,8 +73,8 @@ namespace CanvasControl
                 return;
             CurveInfo ci = (CurveInfo)m_curves[name];
             ArrayList points = ci.data;
-            // An out-of-range index is ignored.
-            if (points.Count <= min_dist_indx)
+            // An out-of-range index, such as IndexOf's -1, is ignored.
+            if (min_dist_indx < 0 || points.Count <= min_dist_indx)
                 return;
             PointF p = (PointF)points[min_dist_indx];
             // Pans only when the point is off-screen; otherwise it just moves the marker.
@@ -94,6 +94,14 @@ namespace CanvasControl
         }
          public int AddData(ArrayList points, string data_name, string x_units, string y_units, double x_size, double y_size)
         {
+           // A series of the same name is replaced: its polyline and grid go first.
+           DeleteData(data_name);
+           if (points.Count == 0)
+           {
+               // Nothing to plot; the name is then unknown, as IndexOf and Recenter expect.
+               m_curves.Remove(data_name);
+               return -1;
+           }
 
            // A layer already named data_name is reused.
            CanvasLayer l=canvas1.getGeomModel().layerByName(data_name);
@@ -102,7 +110,7 @@ namespace CanvasControl
                l = canvas1.createLayer(data_name, Color.Blue, 0, true);
            RectangleF r = Geom.BoundingBox(points);
            // Scales the y range to 100 units, e.g. height 20 gives 5. A flat series (height 0)
-           // gives an infinite ratio.
+           // gives an infinite ratio; so do X steps that are all zero, as for a single point.
            float xratio=1,yratio = 100 / r.Height;
 
            ArrayList points_float=new ArrayList();
@@ -124,7 +132,9 @@ namespace CanvasControl
 
            xratio = 3f / avx;
            
-           canvas1.AspectRatio = xratio/yratio;
+           // Only finite ratios set the aspect ratio; otherwise the canvas keeps its own.
+           if (r.Height > 0 && avx > 0)
+               canvas1.AspectRatio = xratio/yratio;
            PolyCanvasItem polyline = new PolyCanvasItem(points_float, l);
            int shape_id = canvas1.AddShape(polyline);
            GridCanvasItem grid = new GridCanvasItem(r.X, r.Y, 1, 1, x_size, y_size, r.Width, r.Height, l);

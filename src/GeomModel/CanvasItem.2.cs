@@ -1114,8 +1114,7 @@ namespace GeomModel
 			}
 			PointF[] val = (PointF[])ppt.ToArray(typeof(PointF));
 			trans.TransformPoints(val);
-			// DrawLines needs at least two points; a single-point polyline yields a one-entry
-			// index list here.
+			// DrawLines needs at least two points; simplify keeps a single point's index twice.
 			graph.DrawLines(p, val);
 
 			p.Dispose();
