@@ -62,6 +62,9 @@ namespace CanvasControl
                 {
                     components.Dispose();
                 }
+                // The model outlives this control, so it must stop calling it.
+                if (m_canvas != null)
+                    m_canvas.getGeomModel().LayerChangedEvent -= new CanvasGeomModel.LayerChangedEventHandler(this.onLayerChanged);
             }
             base.Dispose(disposing);
         }
