@@ -540,10 +540,9 @@ namespace GeomModel
 			// coordinates; a singular matrix makes Invert throw.
 			inv_mtr.Invert();
 
-			PointF[] pe_pnts = new PointF[ 2 ];
-				pe_pnts[0] = new PointF( clip.X, clip.Y );
-				pe_pnts[1] = new PointF( clip.X + clip.Width, clip.Y + clip.Height );
-			PointF[] paint_rect = pe_pnts;
+			PointF[] paint_rect = new PointF[ 2 ];
+				paint_rect[0] = new PointF( clip.X, clip.Y );
+				paint_rect[1] = new PointF( clip.X + clip.Width, clip.Y + clip.Height );
 
 			inv_mtr.TransformPoints( paint_rect );
 
@@ -611,13 +610,12 @@ namespace GeomModel
 					if ( ! m_canvas_objects.ContainsKey( key ) )
 						continue;
 
-					int indx = key;
-					CanvasItem item = (CanvasItem)m_canvas_objects[indx];
+					CanvasItem item = (CanvasItem)m_canvas_objects[key];
 					if ( item != null ) {
-						if ( draw_labels && lay.ShapeHasLabel(indx) ) {// только если есть необходимость рисовать
+						if ( draw_labels && lay.ShapeHasLabel(key) ) {// только если есть необходимость рисовать
 							ArrayList pf = item.getBoundedPoints( Geom.BoundingBox( paint_rect ) );
 							if ( pf.Count > 0 ) {
-								labels.Add( indx, pf );
+								labels.Add( key, pf );
 							}
 						}
 						item.draw( graphics, trans );
@@ -703,11 +701,10 @@ namespace GeomModel
 						if ( bigSize == 0) {
 							continue;
 						}
-						PointF[] pe_pnts = new PointF[ 2 ];
-							pe_pnts[0] = start_pnt;
-							pe_pnts[1] = end_pnt;
+						PointF[] paint_rect = new PointF[ 2 ];
+							paint_rect[0] = start_pnt;
+							paint_rect[1] = end_pnt;
 
-						PointF[] paint_rect = pe_pnts;
 						trans.TransformPoints( paint_rect );
 
 						posX = (paint_rect[0].X + paint_rect[1].X) / 2.0f;

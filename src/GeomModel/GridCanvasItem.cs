@@ -145,19 +145,17 @@ namespace GeomModel
 				PointF[] pe_pnts = new PointF[ 2 ];
 					pe_pnts[0] = new PointF( (float)(i*st_x), p[0].Y );
 					pe_pnts[1] = new PointF( (float)(i*st_x), p[1].Y );
-				PointF[] psh_pnts = pe_pnts;
-				trans.TransformPoints( psh_pnts );
+				trans.TransformPoints( pe_pnts );
 
-				graph.DrawLine( grid_pen, psh_pnts[0], psh_pnts[1] );
+				graph.DrawLine( grid_pen, pe_pnts[0], pe_pnts[1] );
 			}
 			for ( int j = start_y; j <= end_y; j ++ ) { // линии y
 				PointF[] pe_pnts = new PointF[ 2 ];
 					pe_pnts[0] = new PointF( p[0].X, (float)(j*st_y) );
 					pe_pnts[1] = new PointF( p[1].X, (float)(j*st_y) );
-				PointF[] psh_pnts = pe_pnts;
-				trans.TransformPoints( psh_pnts );
+				trans.TransformPoints( pe_pnts );
 
-				graph.DrawLine( grid_pen, psh_pnts[0], psh_pnts[1] );
+				graph.DrawLine( grid_pen, pe_pnts[0], pe_pnts[1] );
 			}
 			float shift = 0;
 			// Strict less-than here, so the last vertical line gets no label, unlike the
@@ -170,14 +168,13 @@ namespace GeomModel
 				PointF[] pe_pnts = new PointF[ 2 ];
 					pe_pnts[0] = new PointF( (float)(i*st_x), p[0].Y );
 					pe_pnts[1] = new PointF( (float)(i*st_x), p[1].Y );
-				PointF[] psh_pnts = pe_pnts;
 				string str = w_l.ToString();
-				trans.TransformPoints( psh_pnts );
+				trans.TransformPoints( pe_pnts );
 				// Skips a label that would be closer than its estimated width to the previous one;
 				// starting from 0 also hides labels left of x = width.
-				if ( psh_pnts[0].X - shift > string_w*str.Length ) {
-					graph.DrawString( str, fnt, sbsh, psh_pnts[0].X, 0, sf );
-					shift = psh_pnts[0].X;
+				if ( pe_pnts[0].X - shift > string_w*str.Length ) {
+					graph.DrawString( str, fnt, sbsh, pe_pnts[0].X, 0, sf );
+					shift = pe_pnts[0].X;
 				}
 			}
 			shift = 0;
@@ -185,14 +182,13 @@ namespace GeomModel
 				PointF[] pe_pnts = new PointF[ 2 ];
 					pe_pnts[0] = new PointF( p[0].X, (float)(j*st_y) );
 					pe_pnts[1] = new PointF( p[1].X, (float)(j*st_y) );
-				PointF[] psh_pnts = pe_pnts;
 				float w = (float)((j*st_y)/y_scale);
-				trans.TransformPoints( psh_pnts );
+				trans.TransformPoints( pe_pnts );
 
 				// Absolute difference, so this works whichever way the Y axis runs on screen.
-				if ( System.Math.Abs(psh_pnts[0].Y - shift) > string_h ) {
-					graph.DrawString( w.ToString(), fnt, sbsh, 0, psh_pnts[0].Y, sf );
-					shift = psh_pnts[0].Y;
+				if ( System.Math.Abs(pe_pnts[0].Y - shift) > string_h ) {
+					graph.DrawString( w.ToString(), fnt, sbsh, 0, pe_pnts[0].Y, sf );
+					shift = pe_pnts[0].Y;
 				}
 			}
 			grid_pen.Dispose();
