@@ -54,11 +54,11 @@ namespace CanvasControl
             ArrayList points = ci.data;
             if (points.Count == 0)
                 return -1;
-            double m_d = Math.Abs(x - (float)((PointF)points[0]).X);
+            double m_d = Math.Abs(x - ((PointF)points[0]).X);
             int rindx = 0;
             for (int i = 0; i < points.Count; i++)
             {
-                double d = Math.Abs(x - (float)((PointF)points[i]).X);
+                double d = Math.Abs(x - ((PointF)points[i]).X);
                 if (d < m_d)
                 {
                     m_d = d;

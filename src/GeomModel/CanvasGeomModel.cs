@@ -581,7 +581,7 @@ namespace GeomModel
 				}
 				// Only the X scale element is used for the visibility limits, so a rotated or
 				// skewed transform gives a different value than the visible zoom.
-				float scale = (float)System.Math.Abs( trans.Elements[0] );
+				float scale = System.Math.Abs( trans.Elements[0] );
 				if ( scale < lay.MinScale ) {  // к меньшему увеличению объекты не прорисовываем
 					continue;
 				}

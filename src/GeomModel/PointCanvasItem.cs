@@ -137,7 +137,7 @@ namespace GeomModel
 			if ( ! layer.Visiable ) {
 				return;
 			}
-			float scale = (float)System.Math.Abs( trans.Elements[0] );
+			float scale = System.Math.Abs( trans.Elements[0] );
 			if ( scale < layer.MinScale ) {
 				return;
 			}

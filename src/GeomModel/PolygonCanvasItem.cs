@@ -218,7 +218,7 @@ namespace GeomModel
             }
 
             Pen pen = new Pen(layer.Color);
-            pen.Width = (float)layer.LineWidth;
+            pen.Width = layer.LineWidth;
             if (is_selected)
             {
                 pen.Color = Color.Cyan;
