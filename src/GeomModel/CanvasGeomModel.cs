@@ -312,14 +312,14 @@ namespace GeomModel
 		}
 
 		/// <summary>
-		/// Get reference to object by index in list
+		/// Get reference to object by id
 		/// </summary>
-		/// <param name="indx">index of object in list</param>
+		/// <param name="shape_id">object id</param>
 		/// <returns>CanvasItem reference or null if error</returns>
-		public CanvasItem GetItem( int indx ) {
+		public CanvasItem GetItem( int shape_id ) {
 			// Indexer by key, not position; the SortedList indexer returns null for a missing key,
 			// so this returns null too.
-			return (CanvasItem)m_canvas_objects[ indx ];
+			return (CanvasItem)m_canvas_objects[ shape_id ];
 		}
 		/// <summary>
 		/// Get indexes of selected objects
@@ -375,9 +375,9 @@ namespace GeomModel
 			}
 		}
 		/// <summary>
-		/// Delete object by index in model list
+		/// Delete object by id
 		/// </summary>
-		/// <param name="shape_id">index in model list</param>
+		/// <param name="shape_id">object id</param>
 		public void DeleteItem( int shape_id ) {
 			if ( !m_canvas_objects.ContainsKey( shape_id ) ) {
 				return;
